@@ -47,7 +47,9 @@ public class ProjectImage
     {
         get
         {
-            return $"https://www.syrizo.example{GetPath}?v={ID}";
+            // The host comes from SYRIZO_SERVER, so other installations load photos from their own server.
+            var host = (Environment.GetEnvironmentVariable("SYRIZO_SERVER") ?? "https://www.syrizo.example").TrimEnd('/');
+            return $"{host}{GetPath}?v={ID}";
         }
     }
 

@@ -3,7 +3,6 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Syrizo.Models;
 using Syrizo.Services;
-using Syrizo.ViewModels;
 using Radzen;
 using Radzen.Blazor;
 using System;

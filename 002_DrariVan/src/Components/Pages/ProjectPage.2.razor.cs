@@ -19,15 +19,6 @@ namespace DrariVan.Components.Pages
 {
     public partial class ProjectPage : ComponentBase, IDisposable
     {
-        private volatile bool _projectDirty;
-        private volatile bool _jobsDirty;
-        private int _saveRunners;
-        private bool _reloadRequested;
-        private bool _deferredReloadScheduled;
-        private bool _disposed;
-        private SaveState _saveState;
-        private int _savedIndicatorToken;
-
         [Parameter] public int ProjectId { get; set; }
         [Parameter] public string UserRole { get; set; }
         public Project Project { get; set; }
@@ -282,7 +273,7 @@ namespace DrariVan.Components.Pages
             Volatile.Read(ref _saveRunners) > 0 || _projectDirty || _jobsDirty;
 
         // Marks the project or its jobs as changed and pushes the change.
-        private void QueueSave(bool jobs)
+        private void QueueSave(bool jobs = false)
         {
             if (Project == null) return;
             if (jobs) _jobsDirty = true; else _projectDirty = true;

@@ -26,7 +26,6 @@ namespace DrariVan.Components.Pages
         [Inject] private SignalRService SignalRService { get; set; } = null!;
         [Inject] private UserManager UserManager { get; set; } = null!;
         string _newCommentText = string.Empty;
-        private bool uploadingImage = false;
         [Inject] UploadProgressService ProgressService { get; set; } = null!;
         [Inject] NotificationService NotificationService { get; set; } = null!;
         [Inject] DialogService DialogService { get; set; } = null!;
@@ -325,7 +324,6 @@ namespace DrariVan.Components.Pages
         {
             QueueSave();
         }
-        RadzenDataList<ProjectFloor> floorsDatalist;
         private async Task RemoveFloor(ProjectFloor floor)
         {
             // Both handlers are detached before removal so a removed floor can no longer queue
@@ -356,7 +354,6 @@ namespace DrariVan.Components.Pages
             }
         }
         private List<string> bepFloors = new List<string> { "Υπόγειο", "Ισόγειο", "Ημιόροφος", "1ος Όροφος", "2ος Όροφος" };
-        private volatile bool _projectDirty;
         async void SelectLabels()
         {
 

@@ -1,13 +1,10 @@
 using Microsoft.AspNetCore.Components;
-using Microsoft.Maui.Controls;
 using Syrizo;
 using Syrizo.Models;
 using Radzen;
 using Radzen.Blazor;
 using DrariVan.Components;
 using DrariVan.Components.Dialogs;
-using Android.Graphics;
-using Android.Media;
 using DrariVan.Services;
 using System;
 using System.Diagnostics;

@@ -6,7 +6,6 @@ using Microsoft.AspNetCore.SignalR.Client;
 using Microsoft.JSInterop;
 using Microsoft.Maui.Devices;
 using Microsoft.Maui.Media;
-using Newtonsoft.Json;
 using Syrizo.Models;
 using SyrizoCore.Helpers;
 using SyrizoCore.Models;
@@ -20,7 +19,7 @@ using Microsoft.Maui.Storage;
 using Syrizo.Models;
 using SyrizoCore.Helpers;
 using SyrizoCore.Models;
-using DrariVan.Components.Pages.FiberProof;
+using DrariVan.Components.Dialogs;
 using DrariVan.Services;
 using System.ComponentModel;
 using System.Net.Http.Json;
@@ -30,7 +29,6 @@ using Radzen.Blazor;
 
 namespace DrariVan.Components.Pages
 {
-    [Route("/project/edit/v2/{ProjectId:int}/{UserRole}")]
     public partial class ProjectPageV2 : ComponentBase, IDisposable
     {
         [Inject] OteSettingsService OteSettings { get; set; } = default!;
@@ -50,14 +48,11 @@ namespace DrariVan.Components.Pages
         public string OntSerialNumber { get; set; }
         public List<Floor> Floors { get; set; }
         public List<Label> Labels { get; set; }
-        private string? _newCommentText;
         /// <summary>
         /// Used as the comment author when no user is logged in.
         /// </summary>
         private string? _currentUserName =>
      UserManager.CurrentUser?.UserName ?? "Άγνωστος";
-        private string? _oteUsername;
-        private string? _otePassword;
 
         private void DebugOteService()
         {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Dynamic;
-using System.IdentityModel.Tokens.Jwt;
 using System.Linq;
 using System.Net.Http.Json;
 using System.Reflection.Metadata;
@@ -9,7 +8,6 @@ using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Threading.Tasks;
-using Common.Models;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Web;
@@ -19,13 +17,9 @@ using Microsoft.AspNetCore.SignalR.Client;
 using Microsoft.AspNetCore.WebUtilities;
 using Microsoft.Extensions.Caching.Memory;
 using Microsoft.JSInterop;
-using Newtonsoft.Json;
 using Syrizo.Models;
 using SyrizoCore.Models;
-using DrariVan.Dialogs.Pages.Pins;
-using DrariVan.Platforms.Android.CustomControl.Maui;
 using DrariVan.Services;
-using Org.Apache.Http.Client;
 using Radzen;
 using Radzen.Blazor;
 
@@ -38,48 +32,17 @@ namespace DrariVan.Components.Pages
 
 
         [Inject]
-        OteSettingsService OteSettings { get; set; }
-
-        [Inject]
         Syrizo.Services.OteAutomationService OteService { get; set; }
-
-        [Inject]
-        SignalRService SignalRService { get; set; }
-
-        [Inject]
-        UserManager UserManager { get; set; }
 
         [Inject]
         UploadProgressService ProgressService { get; set; }
 
-        [Inject]
-        NotificationService NotificationService { get; set; }
-
-        [Inject]
-        DialogService DialogService { get; set; }
-
-        [Inject]
-        IJSRuntime JSRuntime { get; set; }
-
-
-        [Inject]
-        SyrizoApi SyrizoApi { get; set; }
-
-        [Inject]
-        NavigationManager NavigationManager { get; set; }
-
-        [Inject]
-        ContextMenuService ContextMenuService { get; set; }
 
 
 
 
         
         string _newCommentText = string.Empty;
-
-        bool uploadingImage = false;
-
-        RadzenDataList<ProjectFloor> floorsDatalist;
 
         // Credentials για αυτοματοποιημένη λήψη (αποθηκεύονται τοπικά)
         private string _oteUsername = "";

@@ -1,8 +1,5 @@
 using Microsoft.AspNetCore.Components;
-using Syrizo.SyrizoCore.Core;
 using Syrizo.Models;
-using Syrizo.Models.DTO;
-using DrariVan.Interfaces;
 using DrariVan.Services;
 using Radzen;
 using Radzen.Blazor;

@@ -6,7 +6,6 @@ using Microsoft.AspNetCore.Components.Web;
 using Radzen;
 using Radzen.Blazor;
 using Syrizo.Services;
-using Syrizo.Services.Providers;
 
 namespace DrariVan.Components.Pages
 {

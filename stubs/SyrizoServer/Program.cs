@@ -1,0 +1,2 @@
+// Stand-in for the company's server (see StubServer.cs).
+SyrizoServer.StubServer.Build(args).Run();
