@@ -7,6 +7,8 @@ using Radzen;
 using Syrizo.Services;
 
 var builder = WebApplication.CreateBuilder(args);
+// Radzen's and Blazor's files are served from the build's static web assets in every environment.
+builder.WebHost.UseStaticWebAssets();
 
 builder.Services.AddRazorComponents().AddInteractiveServerComponents();
 builder.Services.AddRadzenComponents();
@@ -21,7 +23,7 @@ builder.Services.AddScoped<AppUpdateService>();
 
 var app = builder.Build();
 
-app.UseStaticFiles();
+app.MapStaticAssets();
 app.UseAntiforgery();
 app.MapRazorComponents<App>().AddInteractiveServerRenderMode();
 

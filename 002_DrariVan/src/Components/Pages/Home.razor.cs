@@ -804,7 +804,7 @@ namespace DrariVan.Components.Pages
                         // while Change reloads the list with the picked value.
                         stackBuilder.OpenComponent<RadzenDatePicker<DateTime>>(0);
                         stackBuilder.AddComponentParameter(1, "DateFormat", "dd/MM/yyyy");
-                        stackBuilder.AddComponentParameter(2, "Change", EventCallback.Factory.Create<DateTime>(this, DateChanged));
+                        stackBuilder.AddComponentParameter(2, "Change", EventCallback.Factory.Create<DateTime?>(this, value => DateChanged(value ?? date)));
                         stackBuilder.AddComponentParameter(3, "Value", date);
                         stackBuilder.AddComponentParameter(4, "ValueChanged", EventCallback.Factory.Create<DateTime>(this, value => date = value));
                         stackBuilder.AddComponentParameter(5, "ValueExpression", (Expression<Func<DateTime>>)(() => date));

@@ -24,6 +24,9 @@ namespace DrariVan.Components.Pages
         [Inject]
         private UserManager UserManager { get; set; }
 
+        [Inject]
+        private SyrizoApi SyrizoApi { get; set; }
+
         [Parameter]
         public int ProjectId { get; set; }
         [Parameter]
@@ -400,11 +403,12 @@ namespace DrariVan.Components.Pages
         /// '(' ',' ')' gives ["", "12", "34", "56", ""], so the components sit at indexes 1 to 3;
         /// for that input colorString is "#0C2238". A value in any other shape throws from
         /// int.Parse or the index. This runs once, so a later change to Project does not refresh
-        /// the colour. Project must already be set here.
+        /// the colour. Opened by its route, the card first loads Project by ProjectId.
         /// </summary>
         protected override async Task OnInitializedAsync()
         {
             await base.OnInitializedAsync();
+            Project ??= await SyrizoApi.GetProjectById(ProjectId);
 
             if (!string.IsNullOrEmpty(Project.Status?.ColorString))
             {
