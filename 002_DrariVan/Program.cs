@@ -11,15 +11,7 @@ var builder = WebApplication.CreateBuilder(args);
 builder.WebHost.UseStaticWebAssets();
 
 builder.Services.AddRazorComponents().AddInteractiveServerComponents();
-builder.Services.AddRadzenComponents();
-// One set per open app window, as one app instance on a phone.
-builder.Services.AddScoped<SyrizoApi>();
-builder.Services.AddScoped<UserManager>();
-builder.Services.AddScoped<SignalRService>();
-builder.Services.AddScoped<UploadProgressService>();
-builder.Services.AddScoped<OteSettingsService>();
-builder.Services.AddScoped<OteAutomationService>();
-builder.Services.AddScoped<AppUpdateService>();
+builder.Services.AddDrariVan();
 
 var app = builder.Build();
 
@@ -28,3 +20,17 @@ app.UseAntiforgery();
 app.MapRazorComponents<App>().AddInteractiveServerRenderMode();
 
 app.Run();
+
+public static class DrariVanServices
+{
+    /// <summary>Radzen's services and the app's, one set per open app window, as one app instance on a phone.</summary>
+    public static IServiceCollection AddDrariVan(this IServiceCollection services) => services
+        .AddRadzenComponents()
+        .AddScoped<SyrizoApi>()
+        .AddScoped<UserManager>()
+        .AddScoped<SignalRService>()
+        .AddScoped<UploadProgressService>()
+        .AddScoped<OteSettingsService>()
+        .AddScoped<OteAutomationService>()
+        .AddScoped<AppUpdateService>();
+}
