@@ -17,30 +17,57 @@ namespace DrariVan.Tests;
 public sealed class AppHarness : IAsyncDisposable
 {
     public WebApplication Server { get; }
-    public string ServerUrl { get; }
+    public string ServerUrl { get; private set; }
     public string DeviceDir { get; } = Directory.CreateTempSubdirectory("drarivan-device").FullName;
     public BunitContext Context { get; } = new();
-    public HttpClient OtherClient { get; }
+    public HttpClient OtherClient { get; } = new();
     public List<string> Dialogs { get; } = [];
+    /// <summary>The requests the server got from the app (not from OtherClient), as "METHOD /path".</summary>
+    public List<string> Requests { get; } = [];
+    /// <summary>Requests that match wait this long before the server answers.</summary>
+    public Func<string, bool> Slow { get; set; } = _ => false;
+    /// <summary>Once set, each dialog the app opens is closed with this result; until then dialogs stay open.</summary>
+    public object? Answer { get => _answer; set { _answer = value; _answers = true; } }
+    private object? _answer;
+    private bool _answers;
 
-    private AppHarness(WebApplication server, string url)
+    private AppHarness(WebApplication server)
     {
         Server = server;
-        ServerUrl = url;
-        OtherClient = new HttpClient { BaseAddress = new Uri(url + "/") };
-        Environment.SetEnvironmentVariable("SYRIZO_SERVER", url);
         Environment.SetEnvironmentVariable("DRARIVAN_DEVICE_DIR", DeviceDir);
         Context.JSInterop.Mode = JSRuntimeMode.Loose;
         Context.Services.AddDrariVan();
-        Context.Services.GetRequiredService<DialogService>().OnOpen += (title, _, _, _) => Dialogs.Add(title);
+        var dialogs = Context.Services.GetRequiredService<DialogService>();
+        dialogs.OnOpen += (title, _, _, _) =>
+        {
+            Dialogs.Add(title);
+            if (_answers)
+            {
+                var answer = _answer;
+                _ = Task.Run(async () => { await Task.Delay(50); dialogs.Close(answer); });
+            }
+        };
+        server.Use(async (http, next) =>
+        {
+            var request = $"{http.Request.Method} {http.Request.Path}";
+            if (!http.Request.Headers.ContainsKey("X-Other")) lock (Requests) Requests.Add(request);
+            if (Slow(request)) await Task.Delay(800);
+            await next();
+        });
     }
+
+    public int Count(string request) { lock (Requests) return Requests.Count(r => r == request); }
 
     public static async Task<AppHarness> StartAsync(params string[] serverArgs)
     {
         var server = SyrizoServer.StubServer.Build(["--urls", "http://127.0.0.1:0", .. serverArgs]);
+        var harness = new AppHarness(server);
         await server.StartAsync();
-        var url = server.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>()!.Addresses.First();
-        return new AppHarness(server, url);
+        harness.ServerUrl = server.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>()!.Addresses.First();
+        harness.OtherClient.BaseAddress = new Uri(harness.ServerUrl + "/");
+        harness.OtherClient.DefaultRequestHeaders.Add("X-Other", "1");
+        Environment.SetEnvironmentVariable("SYRIZO_SERVER", harness.ServerUrl);
+        return harness;
     }
 
     /// <summary>Polls, for what changes without a render (a dialog opened and left open).</summary>
@@ -48,6 +75,12 @@ public sealed class AppHarness : IAsyncDisposable
     {
         for (var i = 0; i < 100 && !condition(); i++) await Task.Delay(100);
         Assert.True(condition());
+    }
+
+    public static async Task EventuallyAsync(Func<Task<bool>> condition)
+    {
+        for (var i = 0; i < 100 && !await condition(); i++) await Task.Delay(100);
+        Assert.True(await condition());
     }
 
     public T Service<T>() where T : notnull => Context.Services.GetRequiredService<T>();
@@ -58,6 +91,15 @@ public sealed class AppHarness : IAsyncDisposable
         Preferences.Set("username", username);
         await SecureStorage.Default.SetAsync("password", password);
     }
+
+    public string[] Launched()
+    {
+        var file = Path.Combine(DeviceDir, "launched.txt");
+        return File.Exists(file) ? File.ReadAllLines(file) : [];
+    }
+
+    public string[] Notifications() =>
+        Service<NotificationService>().Messages.Select(m => $"{m.Summary}: {m.Detail}").ToArray();
 
     public async Task<Syrizo.Models.Project> Project(int id) =>
         (await OtherClient.GetFromJsonAsync<Syrizo.Models.Project>($"api/projects/{id}", SyrizoServer.StubServer.Json))!;

@@ -24,6 +24,7 @@ public class HomeTests
     public async Task SignInWithTheForm_LoadsTheRolesLists_WrongOrEmptyCredentialsAlert()
     {
         await using var app = await AppHarness.StartAsync();
+        app.Answer = null; // the alerts are dismissed
         var home = app.Context.Render<Home>();
 
         await SignIn(home, "tech@alpha", "wrong");
@@ -49,7 +50,7 @@ public class HomeTests
         home.WaitForAssertion(() => Assert.Contains("Εκκρεμότητες", home.Markup), Wait);
         Assert.Equal("tech", await SecureStorage.Default.GetAsync("password"));
         Assert.Equal("", Preferences.Get("password", ""));
-        home.WaitForAssertion(() => Assert.True(app.Service<SignalRService>().IsConnected), Wait);
+        await AppHarness.Eventually(() => app.Service<SignalRService>().IsConnected);
     }
 
     [Fact]
@@ -127,7 +128,7 @@ public class HomeTests
         await using var app = await AppHarness.StartAsync();
         await app.StoreCredentials("tech@alpha", "tech");
         var home = app.Context.Render<Home>();
-        home.WaitForAssertion(() => Assert.True(app.Service<SignalRService>().IsConnected), Wait);
+        await AppHarness.Eventually(() => app.Service<SignalRService>().IsConnected);
 
         await app.OtherClient.PostAsJsonAsync("api/projects/7/comments", new { UserName = "Νίκος Βλάχος", Text = "Ήρθε το υλικό" });
         home.WaitForAssertion(() => Assert.Contains("Ήρθε το υλικό", home.Markup), Wait);
