@@ -22,6 +22,7 @@ public sealed class AppHarness : IAsyncDisposable
     public BunitContext Context { get; } = new();
     public HttpClient OtherClient { get; } = new();
     public List<string> Dialogs { get; } = [];
+    public List<(Dictionary<string, object> Parameters, DialogOptions Options)> DialogDetails { get; } = [];
     /// <summary>The requests the server got from the app (not from OtherClient), as "METHOD /path".</summary>
     public List<string> Requests { get; } = [];
     /// <summary>Requests that match wait this long before the server answers.</summary>
@@ -38,9 +39,10 @@ public sealed class AppHarness : IAsyncDisposable
         Context.JSInterop.Mode = JSRuntimeMode.Loose;
         Context.Services.AddDrariVan();
         var dialogs = Context.Services.GetRequiredService<DialogService>();
-        dialogs.OnOpen += (title, _, _, _) =>
+        dialogs.OnOpen += (title, type, parameters, options) =>
         {
             Dialogs.Add(title);
+            DialogDetails.Add((parameters, options));
             if (_answers)
             {
                 var answer = _answer;
