@@ -49,4 +49,18 @@ public class ProjectPageV2Tests
         Assert.Equal("Ισόγειο", (await app.Project(2)).ProjectFloors.Single().Floor.FloorName);
         Assert.Equal(app.Service<NavigationManager>().BaseUri, app.Service<NavigationManager>().Uri);
     }
+
+    [Fact]
+    public async Task DebugNotice_ListsTheEnabledAccessibilityServices()
+    {
+        await using var app = await AppHarness.StartAsync();
+        var page = await ProjectPageTests.Open<ProjectPageV2>(app, 2);
+        await page.FindAll("button").First(b => b.TextContent.Contains("Debug")).ClickAsync(new());
+        Assert.Contains("Enabled Services: ΚΕΝΟ", app.Notifications());
+
+        Directory.CreateDirectory(Path.Combine(app.DeviceDir, "settings"));
+        await File.WriteAllTextAsync(Path.Combine(app.DeviceDir, "settings", "enabled_accessibility_services"), "a/b.Service");
+        await page.FindAll("button").First(b => b.TextContent.Contains("Debug")).ClickAsync(new());
+        Assert.Contains("Enabled Services: a/b.Service", app.Notifications());
+    }
 }
