@@ -87,7 +87,7 @@ public sealed class AppHarness : IAsyncDisposable
 
     public T Service<T>() where T : notnull => Context.Services.GetRequiredService<T>();
 
-    /// <summary>Stores credentials as a earlier sign-in on the phone left them.</summary>
+    /// <summary>Stores credentials as an earlier sign-in on the phone left them.</summary>
     public async Task StoreCredentials(string username, string password)
     {
         Preferences.Set("username", username);

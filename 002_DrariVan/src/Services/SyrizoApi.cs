@@ -82,13 +82,11 @@ public class SyrizoApi
     public async Task UpdateProjectLabels(List<Label> labels, int projectId) =>
         await Send(await _http.PutAsJsonAsync($"api/projects/{projectId}/labels", labels, Json));
 
-    public async Task<bool> PostFloorsExcel(UploadExcelFloorsFileType upload)
-    {
-        await Send(await _http.PostAsJsonAsync("api/floors/excel", upload, Json));
-        return true;
-    }
+    /// <summary>False when the server refuses the workbook.</summary>
+    public async Task<bool> PostFloorsExcel(UploadExcelFloorsFileType upload) =>
+        (await _http.PostAsJsonAsync("api/floors/excel", upload, Json)).IsSuccessStatusCode;
 
-    /// <summary>Sends the photo as the multipart form that UploadFileType binds.</summary>
+    /// <summary>Sends the photo as the multipart form that UploadFileType binds; false when the server refuses it.</summary>
     public async Task<bool> PostImage(UploadImageFileType image)
     {
         using var form = new MultipartFormDataContent
@@ -97,8 +95,7 @@ public class SyrizoApi
             { new StringContent(image.Type.ToString()), nameof(UploadFileType.Type) },
             { new ByteArrayContent(image.File), nameof(UploadFileType.File), image.FileName }
         };
-        await Send(await _http.PostAsync("api/images", form));
-        return true;
+        return (await _http.PostAsync("api/images", form)).IsSuccessStatusCode;
     }
 
     public async Task DeleteImage(string sr, int imageId) =>
