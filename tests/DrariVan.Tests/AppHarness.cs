@@ -73,11 +73,7 @@ public sealed class AppHarness : IAsyncDisposable
     }
 
     /// <summary>Polls, for what changes without a render (a dialog opened and left open).</summary>
-    public static async Task Eventually(Func<bool> condition)
-    {
-        for (var i = 0; i < 100 && !condition(); i++) await Task.Delay(100);
-        Assert.True(condition());
-    }
+    public static Task Eventually(Func<bool> condition) => EventuallyAsync(() => Task.FromResult(condition()));
 
     public static async Task EventuallyAsync(Func<Task<bool>> condition)
     {
