@@ -135,6 +135,40 @@ public class HomeTests
     }
 
     [Fact]
+    public async Task FormSignIn_StartsLiveUpdates_OnceAfterALogOutAndAnotherSignIn()
+    {
+        await using var app = await AppHarness.StartAsync();
+        var home = app.Context.Render<Home>();
+        await SignIn(home, "tech@alpha", "tech");
+        await AppHarness.Eventually(() => app.Service<SignalRService>().IsConnected);
+        await app.OtherClient.PostAsJsonAsync("api/projects/7/comments", new { UserName = "Νίκος Βλάχος", Text = "Ήρθε το υλικό" });
+        home.WaitForAssertion(() => Assert.Contains("Ήρθε το υλικό", home.Markup), Wait);
+
+        await home.InvokeAsync(app.Service<UserManager>().Logout);
+        await SignIn(home, "tech@alpha", "tech");
+        home.WaitForAssertion(() => Assert.Contains("Λαζαράκη 30", home.Markup), Wait);
+        var fetched = app.Count("GET /api/projects/7");
+        await app.OtherClient.PostAsJsonAsync("api/projects/7/comments", new { UserName = "Νίκος Βλάχος", Text = "Τελείωσε" });
+        home.WaitForAssertion(() => Assert.Contains("Τελείωσε", home.Markup), Wait);
+        await Task.Delay(500);
+        Assert.Equal(fetched + 1, app.Count("GET /api/projects/7"));
+    }
+
+    [Fact]
+    public async Task LogOutAndSignInAsAnotherRole_ShowsNoneOfTheFirstUsersProjects()
+    {
+        await using var app = await AppHarness.StartAsync();
+        var home = app.Context.Render<Home>();
+        await SignIn(home, "tech@alpha", "tech");
+        home.WaitForAssertion(() => Assert.Contains("Νέα Σμύρνη - 1", home.Markup), Wait);
+
+        await home.InvokeAsync(app.Service<UserManager>().Logout);
+        await SignIn(home, "autopsy", "autopsy");
+        home.WaitForAssertion(() => Assert.Contains("Αυτοψίες - 2", home.Markup), Wait);
+        Assert.All(new[] { "Πατησίων 10", "Μπαλαντέρ", "Προς ενεργοποίηση", "Βασ. Σοφίας 102" }, text => Assert.DoesNotContain(text, home.Markup));
+    }
+
+    [Fact]
     public async Task LogOut_ReturnsToTheSignInForm()
     {
         await using var app = await AppHarness.StartAsync();

@@ -200,6 +200,9 @@ namespace DrariVan.Components.Pages
         /// </summary>
         private async Task LoadProjectsForUser()
         {
+            // A sign-in after a log out on this page shows nothing of the previous user.
+            projects = autopsyProjects = FaultProjects = remainingProjects = remainingPhotosProjects = otdrProjects = toActivationProjects = holdToActivateAutpsyProjects = doneAutopsyProjects = CheckConstructionProjects = null;
+            _baladerList = new List<Project>(); GroupedProjects = BaladerProjects = null; SearchResults = new List<Project>();
             statuses = await SyrizoApi.GetStatuses();
             labels = await SyrizoApi.GetLabels();
 
@@ -419,6 +422,11 @@ namespace DrariVan.Components.Pages
                     await DialogService.Alert("Σφάλμα σύνδεσης χρήστη...", "Σφάλμα", options: new AlertOptions() { OkButtonText = "Αποδοχή" });
                     return;
                 }
+                // Live updates start as on the automatic sign-in; the handler is subscribed once
+                // even after a log out and a new sign-in on this page.
+                SignalRService.StartAsync();
+                SignalRService.OnProjectUpdated -= HandleProjectUpdated;
+                SignalRService.OnProjectUpdated += HandleProjectUpdated;
 
                 await LoadProjectsForUser();
             }
