@@ -134,6 +134,27 @@ public class ProjectPageFloorsPhotosTests
         await AppHarness.EventuallyAsync(async () => (await app.Project(2)).ProjectImages.Count == 0);
     }
 
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public async Task Photos_ACancelledCameraAndAPhotoOverTheLimit_CloseTheirDialog(bool v2)
+    {
+        await using var app = await AppHarness.StartAsync();
+        var page = v2 ? (IRenderedComponent<IComponent>)await ProjectPageTests.Open<ProjectPageV2>(app, 2) : await ProjectPageTests.Open<ProjectPage>(app, 2);
+        var dialogs = app.Context.Render<Radzen.Blazor.RadzenDialog>();
+        var cabin = page.FindComponents<MobileImageGallerySection>().Single(g => g.Instance.ImageType == ProjectImageType.Cabin);
+
+        _ = cabin.FindAll("button").First(b => b.TextContent.Contains("Λήψη")).ClickAsync(new());
+        await AppHarness.Eventually(() => app.Dialogs.Contains("Παρακαλώ περιμένετε"));
+        dialogs.WaitForAssertion(() => Assert.Empty(dialogs.FindAll(".rz-dialog")), Wait);
+
+        var input = cabin.FindComponent<InputFile>();
+        _ = Task.Run(() => input.UploadFiles(InputFileContent.CreateFromBinary([1], "a.jpg"), InputFileContent.CreateFromBinary(new byte[10 * 1024 * 1024 + 1], "big.jpg")));
+        await AppHarness.Eventually(() => app.Notifications().Any(n => n.StartsWith("Σφάλμα: ")));
+        dialogs.WaitForAssertion(() => Assert.Empty(dialogs.FindAll(".rz-dialog")), Wait);
+        Assert.Equal("a.jpg", Assert.Single((await app.Project(2)).ProjectImages).FileName);
+    }
+
     private static List<ProjectImage> Images(int count) =>
         Enumerable.Range(1, count).Select(i => new ProjectImage { ID = i, FileName = $"{i}.jpg", Path = $"S\\{i}.jpg" }).ToList();
 

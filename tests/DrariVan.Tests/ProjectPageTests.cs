@@ -112,26 +112,32 @@ public class ProjectPageTests
         Assert.Equal(new Uri(uri).ToString(), Assert.Single(app.Launched()));
     }
 
+    private const string CabinSearch = "https://www.google.com/maps/search/?api=1&query=%CE%9F%CE%BC%CE%AE%CF%81%CE%BF%CF%85%208%20%26%20%CE%A3%CE%AF%CE%BD%CE%B1%2C%20%CE%91%CE%B8%CE%AE%CE%BD%CE%B1";
+
     [Theory]
-    [InlineData("Πατησίων 2", null, null, null, "https://www.google.com/maps/search/?api=1&query=Πατησίων 2")]
-    [InlineData(null, "Αχαρνών 40", "37.9", "23.7", "https://www.google.com/maps/search/?api=1&query=Αχαρνών 40")]
-    [InlineData(null, null, "37.9", null, "https://www.google.com/maps/place/37.9,")]
-    [InlineData(null, null, null, null, null)]
-    public async Task MapOfTheCabin(string? cabinetAddress, string? cabinAddress, string? latitude, string? longitude, string? uri)
+    [InlineData(false, "Ομήρου 8 & Σίνα, Αθήνα", null, null, null, CabinSearch)]
+    [InlineData(false, null, "Ομήρου 8 & Σίνα, Αθήνα", "37.9", "23.7", CabinSearch)]
+    [InlineData(false, null, null, "37.9", null, "https://www.google.com/maps/place/37.9,")]
+    [InlineData(false, null, null, null, null, null)]
+    [InlineData(true, "Ομήρου 8 & Σίνα, Αθήνα", null, null, null, CabinSearch)]
+    [InlineData(true, null, "Ομήρου 8 & Σίνα, Αθήνα", "37.9", "23.7", CabinSearch)]
+    public async Task MapOfTheCabin(bool v2, string? cabinetAddress, string? cabinAddress, string? latitude, string? longitude, string? uri)
     {
         await using var app = await AppHarness.StartAsync();
-        var page = await Open<ProjectPage>(app, 2);
-        page.Instance.Project.CabinetAddress = cabinetAddress;
-        page.Instance.Project.Cabin = new Syrizo.Models.Cabin { Address = cabinAddress, Latitude = latitude, Longitude = longitude };
+        var page = v2 ? (IRenderedComponent<IComponent>)await Open<ProjectPageV2>(app, 2) : await Open<ProjectPage>(app, 2);
+        var project = page.Instance is ProjectPageV2 pageV2 ? pageV2.Project : ((ProjectPage)page.Instance).Project;
+        project.CabinetAddress = cabinetAddress;
+        project.Cabin = new Syrizo.Models.Cabin { Address = cabinAddress, Latitude = latitude, Longitude = longitude };
 
         await page.FindAll("button").First(b => b.TextContent.Contains("Καμπίνα")).ClickAsync(new());
         if (uri == null)
             Assert.Contains(app.Notifications(), n => n.Contains("Η καμπίνα δεν έχει διεύθυνση ή συντεταγμένες."));
         else
             Assert.Equal(new Uri(uri).ToString(), Assert.Single(app.Launched()));
+        if (v2) return;
 
-        page.Instance.Project.Cabin = null;
-        page.Instance.Project.CabinetAddress = null;
+        project.Cabin = null;
+        project.CabinetAddress = null;
         await page.FindAll("button").First(b => b.TextContent.Contains("Καμπίνα")).ClickAsync(new());
         Assert.Contains(app.Notifications(), n => n.Contains("Δεν έχει οριστεί καμπίνα για το έργο."));
     }

@@ -575,7 +575,7 @@ namespace DrariVan.Components.Pages
 
                     if (!string.IsNullOrEmpty(cabine.Address))
                     {
-                        var url = $"https://www.google.com/maps/search/?api=1&query={cabine.Address}";
+                        var url = $"https://www.google.com/maps/search/?api=1&query={Uri.EscapeDataString(cabine.Address)}";
                         Microsoft.Maui.ApplicationModel.Launcher.OpenAsync(new Uri(url));
                         return;
                     }
@@ -593,7 +593,7 @@ namespace DrariVan.Components.Pages
                 }
 
                 {
-                    var url = $"https://www.google.com/maps/search/?api=1&query={Project.CabinetAddress}";
+                    var url = $"https://www.google.com/maps/search/?api=1&query={Uri.EscapeDataString(Project.CabinetAddress)}";
                     Microsoft.Maui.ApplicationModel.Launcher.OpenAsync(new Uri(url));
                 }
             }

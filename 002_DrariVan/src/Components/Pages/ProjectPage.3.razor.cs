@@ -98,11 +98,12 @@ namespace DrariVan.Components.Pages
 
         public async Task CaptureImage(ProjectImageType imageType)
         {
-            // Not awaited on purpose. OpenAsync at 135 completes only when the wait dialog closes,
-            // so the capture work is started first and must close that dialog itself on both the
-            // success and the error path.
+            // Not awaited on purpose. OpenAsync below completes only when the wait dialog closes,
+            // so the capture work is started first and must close that dialog itself on every
+            // path. It yields first, so that the dialog is open before any path closes it.
             InvokeAsync(async () =>
             {
+                await Task.Yield();
                 try
                 {
                     FileResult photo = null;
@@ -116,7 +117,10 @@ namespace DrariVan.Components.Pages
                     }
 
                     if (photo == null)
+                    {
+                        DialogService.Close();
                         return;
+                    }
 
                     await photo.OpenReadAsync();
                     byte[] data = await FileToByteArrayAsync(photo);
@@ -386,9 +390,11 @@ namespace DrariVan.Components.Pages
         {
             try
             {
-                // Not awaited for the same reason as in CaptureImage. The progress dialog at 397
-                // stays open until this work calls DialogService.Close after the whole batch.
-                InvokeAsync(async () =>
+                // Started before the progress dialog opens, for the same reason as in CaptureImage.
+                // The dialog stays open until this work calls DialogService.Close after the whole
+                // batch; a failed read or post ends the wait, reaches the catch below and the
+                // finally closes the dialog.
+                var upload = InvokeAsync(async () =>
                 {
                     // Accepts at most 100 files. Blazor throws if more were selected.
                     var images = e.GetMultipleFiles(100);
@@ -432,7 +438,8 @@ namespace DrariVan.Components.Pages
                     DialogService.Close();
                     await InvokeAsync(StateHasChanged);
                 });
-                await DialogService.OpenAsync<ProgressDialogPage>("Ανέβασμα φωτογραφιών", null, new DialogOptions() { Width = "400px", Height = "200px", Resizable = false, ShowClose = false, Draggable = false });
+                await Task.WhenAny(upload, DialogService.OpenAsync<ProgressDialogPage>("Ανέβασμα φωτογραφιών", null, new DialogOptions() { Width = "400px", Height = "200px", Resizable = false, ShowClose = false, Draggable = false }));
+                await upload;
             }
             catch (Exception ex)
             {

@@ -455,7 +455,7 @@ namespace DrariVan.Components.Pages
                     if (!string.IsNullOrEmpty(cabin.Address))
                     {
                         Microsoft.Maui.ApplicationModel.Launcher.OpenAsync(
-                            new Uri("https://www.google.com/maps/search/?api=1&query=" + cabin.Address));
+                            new Uri("https://www.google.com/maps/search/?api=1&query=" + Uri.EscapeDataString(cabin.Address)));
                     }
                     else if (!string.IsNullOrEmpty(cabin.Latitude) || !string.IsNullOrEmpty(cabin.Longitude))
                     {
@@ -471,7 +471,7 @@ namespace DrariVan.Components.Pages
                 }
 
                 Microsoft.Maui.ApplicationModel.Launcher.OpenAsync(
-                    new Uri("https://www.google.com/maps/search/?api=1&query=" + Project.CabinetAddress));
+                    new Uri("https://www.google.com/maps/search/?api=1&query=" + Uri.EscapeDataString(Project.CabinetAddress)));
             }
             catch (Exception ex)
             {
@@ -629,8 +629,10 @@ namespace DrariVan.Components.Pages
         /// </summary>
         public async Task CaptureImage(ProjectImageType imageType)
         {
+            // The capture yields first, so that the wait dialog is open before any path closes it.
             _ = InvokeAsync(async () =>
             {
+                await Task.Yield();
                 try
                 {
                     FileResult photo = null;
@@ -648,7 +650,10 @@ namespace DrariVan.Components.Pages
                     }
 
                     if (photo == null)
+                    {
+                        DialogService.Close(null);
                         return;
+                    }
 
                     await photo.OpenReadAsync();
                     var bytes = await FileToByteArrayAsync(photo);

@@ -315,10 +315,10 @@ namespace DrariVan.Components.Pages
         {
             try
             {
-                // The upload loop is started without awaiting so that the progress dialog below
-                // can open at once. The loop closes that dialog itself when it finishes, which is
-                // what lets the awaited OpenAsync return.
-                _ = InvokeAsync(async () =>
+                // The upload loop is started before the progress dialog below opens. The loop
+                // closes that dialog itself when it finishes, which is what lets the awaited
+                // OpenAsync return; a failed read or post ends the wait and reaches the catch.
+                var upload = InvokeAsync(async () =>
                 {
                     // Selecting more than 100 files makes GetMultipleFiles throw.
                     IReadOnlyList<IBrowserFile> files = e.GetMultipleFiles(100);
@@ -366,8 +366,9 @@ namespace DrariVan.Components.Pages
                     await InvokeAsync(StateHasChanged);
                 });
                 // OpenAsync completes only when the dialog closes, so this await lasts for the
-                // whole upload run in the task started above.
-                var id = await DialogService.OpenAsync<ProgressDialogPage>("Ανέβασμα φωτογραφιών", null, new DialogOptions() { Width = "400px", Height = "200px", Resizable = false, ShowClose = false, Draggable = false });
+                // whole upload run in the task started above, or until that run fails.
+                await Task.WhenAny(upload, DialogService.OpenAsync<ProgressDialogPage>("Ανέβασμα φωτογραφιών", null, new DialogOptions() { Width = "400px", Height = "200px", Resizable = false, ShowClose = false, Draggable = false }));
+                await upload;
 
             }
             catch (Exception ex)
