@@ -10,9 +10,7 @@ namespace DrariVan.Services
      private HubConnection? _connection;
      private bool _disposed;
      public bool IsConnected => _connection?.State == HubConnectionState.Connected;
-     // The server comes from SYRIZO_SERVER; the production address is the default.
-     private static string HubUrl =>
-         (Environment.GetEnvironmentVariable("SYRIZO_SERVER") ?? "https://www.app-server.example").TrimEnd('/') + "/hubs/project";
+     private static string HubUrl => SyrizoApi.Server + "/hubs/project";
      public async Task StartAsync()
      {
          // Only a missing or Disconnected connection is rebuilt. Calls made while connecting,

@@ -24,10 +24,13 @@ public class SyrizoApi
 
     public string ClientId { get; } = Guid.NewGuid().ToString("N");
 
+    /// <summary>The server's address, without a trailing slash; the production one by default.</summary>
+    public static string Server =>
+        (Environment.GetEnvironmentVariable("SYRIZO_SERVER") ?? "https://www.app-server.example").TrimEnd('/');
+
     public SyrizoApi()
     {
-        var server = Environment.GetEnvironmentVariable("SYRIZO_SERVER") ?? "https://www.app-server.example";
-        _http = new HttpClient { BaseAddress = new Uri(server.TrimEnd('/') + "/") };
+        _http = new HttpClient { BaseAddress = new Uri(Server + "/") };
         _http.DefaultRequestHeaders.Add("X-Client-Id", ClientId);
     }
 
