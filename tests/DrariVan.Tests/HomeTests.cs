@@ -96,10 +96,12 @@ public class HomeTests
         home.WaitForAssertion(() => Assert.DoesNotContain("Πατησίων 10", home.Markup), Wait);
         Assert.Equal(2, home.FindAll("p").Count(p => p.TextContent.Contains("Ηρώων Πολυτεχνείου 8")));
 
+        app.Slow = request => request == "GET /api/projects/4"; // the live update's fetch answers after the refresh
         await app.OtherClient.PostAsJsonAsync("api/projects/4/comments", new { UserName = "Νίκος", Text = "Αύριο 9:00" });
         await home.FindAll("button").First(b => b.TextContent.Contains("refresh")).ClickAsync(new());
         home.WaitForAssertion(() => Assert.Contains("Αύριο 9:00", home.Markup), Wait);
         Assert.Single(System.Text.RegularExpressions.Regex.Matches(home.Markup, "Αύριο 9:00"));
+        Assert.DoesNotContain("Πατησίων 10", home.Markup);
     }
 
     [Fact]

@@ -51,7 +51,7 @@ public class ProjectPageTests
 
         page.Find("textarea").Change("Δεν φτάνει");
         page.WaitForAssertion(() => Assert.Contains("ΔΕΝ αποθηκεύτηκε", page.Markup), Wait);
-        Assert.Contains(app.Notifications(), n => n.StartsWith("Η αλλαγή ΔΕΝ αποθηκεύτηκε"));
+        await AppHarness.Eventually(() => app.Notifications().Any(n => n.StartsWith("Η αλλαγή ΔΕΝ αποθηκεύτηκε")));
         Assert.Equal("Δεν φτάνει", page.Find("textarea").GetAttribute("value"));
 
         await page.InvokeAsync(() => app.Service<SignalRService>().GetType()); // renderer idle
