@@ -73,6 +73,24 @@ public class AppUpdateTests
         Assert.Equal(2, app.Launched().Length);
     }
 
+    [Fact]
+    public async Task FailedDownload_IsReported_AndCanBeRetried()
+    {
+        await using var app = await StartWith("2.0", true);
+        var package = Path.Combine(Path.GetDirectoryName(app.Server.Configuration["AppUpdate"])!, "app.apk");
+        File.Move(package, package + ".away");
+        var layout = Start(app);
+        layout.WaitForAssertion(() => Assert.Contains("Ενημέρωση τώρα", layout.Markup), TimeSpan.FromSeconds(10));
+
+        await layout.FindAll("button").First(b => b.TextContent.Contains("Ενημέρωση τώρα")).ClickAsync(new());
+        Assert.Contains(app.Notifications(), n => n.StartsWith("Σφάλμα: "));
+        Assert.False(layout.FindAll("button").First(b => b.TextContent.Contains("Ενημέρωση τώρα")).HasAttribute("disabled"));
+
+        File.Move(package + ".away", package);
+        await layout.FindAll("button").First(b => b.TextContent.Contains("Ενημέρωση τώρα")).ClickAsync(new());
+        Assert.Single(app.Launched());
+    }
+
     private sealed class SyncProgress(Action<double> report) : IProgress<double>
     {
         public void Report(double value) => report(value);

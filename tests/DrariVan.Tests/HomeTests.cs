@@ -105,6 +105,21 @@ public class HomeTests
     }
 
     [Fact]
+    public async Task Refresh_WithTheServerDown_AlertsAndKeepsTheList()
+    {
+        await using var app = await AppHarness.StartAsync();
+        app.Answer = null;
+        var home = app.Context.Render<Home>();
+        await SignIn(home, "tech@alpha", "tech");
+        home.WaitForAssertion(() => Assert.Contains("Πατησίων 10", home.Markup), Wait);
+
+        await app.Server.StopAsync();
+        await home.FindAll("button").First(b => b.TextContent.Contains("refresh")).ClickAsync(new());
+        await AppHarness.Eventually(() => app.Dialogs.Contains("Σφάλμα σύνδεσης"));
+        Assert.Contains("Πατησίων 10", home.Markup);
+    }
+
+    [Fact]
     public async Task Search_FindsAcrossTheLists_AndTapOpensTheProject()
     {
         await using var app = await AppHarness.StartAsync();

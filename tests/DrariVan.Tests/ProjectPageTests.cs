@@ -117,7 +117,7 @@ public class ProjectPageTests
     [Theory]
     [InlineData(false, "Ομήρου 8 & Σίνα, Αθήνα", null, null, null, CabinSearch)]
     [InlineData(false, null, "Ομήρου 8 & Σίνα, Αθήνα", "37.9", "23.7", CabinSearch)]
-    [InlineData(false, null, null, "37.9", null, "https://www.google.com/maps/place/37.9,")]
+    [InlineData(false, null, null, "37.9", null, null)]
     [InlineData(false, null, null, null, null, null)]
     [InlineData(true, "Ομήρου 8 & Σίνα, Αθήνα", null, null, null, CabinSearch)]
     [InlineData(true, null, "Ομήρου 8 & Σίνα, Αθήνα", "37.9", "23.7", CabinSearch)]

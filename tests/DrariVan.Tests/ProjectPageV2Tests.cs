@@ -51,6 +51,26 @@ public class ProjectPageV2Tests
     }
 
     [Fact]
+    public async Task AfterAPhoto_EditsAreStillSaved_AndAFailedDeleteIsReported()
+    {
+        await using var app = await AppHarness.StartAsync();
+        app.Context.JSInterop.Setup<bool>("confirm", _ => true).SetResult(true);
+        var page = await ProjectPageTests.Open<ProjectPageV2>(app, 2);
+        Directory.CreateDirectory(Path.Combine(app.DeviceDir, "camera"));
+        await File.WriteAllBytesAsync(Path.Combine(app.DeviceDir, "camera", "IMG_1.jpg"), [1, 2, 3]);
+        var cabin = page.FindComponents<MobileImageGallerySection>().Single(g => g.Instance.ImageType == Syrizo.Models.ProjectImageType.Cabin);
+        await cabin.FindAll("button").First(b => b.TextContent.Contains("Λήψη")).ClickAsync(new());
+        page.WaitForAssertion(() => Assert.Contains("IMG_1.jpg", cabin.Markup), TimeSpan.FromSeconds(10));
+
+        page.Find("textarea").Change("μετά τη φωτογραφία");
+        await AppHarness.EventuallyAsync(async () => (await app.Project(2)).Comments == "μετά τη φωτογραφία");
+
+        await app.Server.StopAsync();
+        await cabin.FindAll("button").First(b => b.TextContent.Contains("Διαγραφή όλων")).ClickAsync(new());
+        await AppHarness.Eventually(() => app.Notifications().Any(n => n.StartsWith("Σφάλμα: ")));
+    }
+
+    [Fact]
     public async Task DebugNotice_ListsTheEnabledAccessibilityServices()
     {
         await using var app = await AppHarness.StartAsync();

@@ -16,7 +16,7 @@ public class UserManager
     private async Task TryRestoreUserAsync()
     {
         string savedUsername = Preferences.Get("username", "");
-        string savedPassword = Preferences.Get("password", "");
+        string savedPassword = await SecureStorage.Default.GetAsync("password") ?? "";
 
         // Login runs only when both saved values are non-empty. On failure the current user stays
         // as it was and no event is raised.

@@ -23,11 +23,18 @@ namespace DrariVan.Components.Pages
         public string SearchTerm { get; set; }
         /// <summary>
         /// Reloads only the daily construction list, for the day passed in. The other lists keep
-        /// their contents.
+        /// their contents. A failed load keeps the list as it was and is shown in an alert.
         /// </summary>
         private async void DateChanged(DateTime value)
         {
-            projects = await SyrizoApi.GetProjects(value, UserManager.CurrentUser);
+            try
+            {
+                projects = await SyrizoApi.GetProjects(value, UserManager.CurrentUser);
+            }
+            catch (Exception ex)
+            {
+                await DialogService.Alert("Δεν ήταν δυνατή η σύνδεση: " + ex.Message, "Σφάλμα σύνδεσης", options: new AlertOptions() { OkButtonText = "Αποδοχή" });
+            }
 
             this.StateHasChanged();
         }
@@ -44,11 +51,18 @@ namespace DrariVan.Components.Pages
         }
         /// <summary>
         /// Reuses the date kept by the picker's ValueChanged binding, so it reloads the day
-        /// currently shown.
+        /// currently shown. A failed load is shown as in DateChanged.
         /// </summary>
         private async void RefreshProjects()
         {
-            projects = await SyrizoApi.GetProjects(date, UserManager.CurrentUser);
+            try
+            {
+                projects = await SyrizoApi.GetProjects(date, UserManager.CurrentUser);
+            }
+            catch (Exception ex)
+            {
+                await DialogService.Alert("Δεν ήταν δυνατή η σύνδεση: " + ex.Message, "Σφάλμα σύνδεσης", options: new AlertOptions() { OkButtonText = "Αποδοχή" });
+            }
 
             this.StateHasChanged();
 
@@ -81,12 +95,7 @@ namespace DrariVan.Components.Pages
         protected override async Task OnInitializedAsync()
         {
             // ✅ Subscribe FIRST, before any awaits
-            UserManager.UserStateChanged += async (s, e) =>
-            {
-                // The event can be raised off the renderer's thread, so the re-render goes through
-                // InvokeAsync.
-                await InvokeAsync(StateHasChanged);
-            };
+            UserManager.UserStateChanged += UserStateChanged;
 
             username = Microsoft.Maui.Storage.Preferences.Get("username", "");
             password = await LoadStoredPassword();
@@ -184,12 +193,21 @@ namespace DrariVan.Components.Pages
             if (idx >= 0) list[idx] = updated;
         }
 
+        private async void UserStateChanged(object? sender, EventArgs e)
+        {
+            // The event can be raised off the renderer's thread, so the re-render goes through
+            // InvokeAsync.
+            await InvokeAsync(StateHasChanged);
+        }
+
         /// <summary>
-        /// Unsubscribes so server updates no longer call into this page after it is gone.
+        /// Unsubscribes so server updates and user changes no longer call into this page after it
+        /// is gone.
         /// </summary>
         public void Dispose()
         {
             SignalRService.OnProjectUpdated -= HandleProjectUpdated;
+            UserManager.UserStateChanged -= UserStateChanged;
         }
         /// <summary>
         /// Statuses and labels are loaded first because every ProjectCard receives them. Role is

@@ -21,6 +21,7 @@ namespace DrariVan.Components.Pages
         [Inject] private OteAutomationService OteService { get; set; } = null!;
         [Inject] private IJSRuntime JS { get; set; } = null!;
         [Inject] private DialogService DialogService { get; set; } = null!;
+        [Inject] private NotificationService NotificationService { get; set; } = null!;
 
         [Parameter] public List<ProjectImage> Images { get; set; } = [];
         [Parameter] public int CurrentIndex { get; set; }
@@ -53,6 +54,7 @@ namespace DrariVan.Components.Pages
             builder.OpenElement(3, "button");
             builder.AddAttribute(4, "class", "lightbox-btn close-btn");
             builder.AddAttribute(5, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, Close));
+            builder.AddEventStopPropagationAttribute(24, "onclick", true);
             builder.AddAttribute(6, "title", "Κλείσιμο");
             builder.OpenComponent<RadzenIcon>(7);
             builder.AddComponentParameter(8, "Icon", "close");
@@ -336,7 +338,10 @@ namespace DrariVan.Components.Pages
                     await OnFiberProofSent.InvokeAsync(image);
                 }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                NotificationService.Notify(NotificationSeverity.Error, "Σφάλμα", ex.Message, duration: 3000);
+            }
             finally
             {
                 // Runs on success, failure and exception alike, so the button is always re-enabled

@@ -197,8 +197,9 @@ public class MobileImageGallerySection : ComponentBase
         builder.AddAttribute(52, "class", "carousel-track");
         // The offset is one item width plus one gap per step, e.g. _current = 2 gives 2 × (200 +
         // 10) = 420px. imageWidth and gap mirror the .carousel-item-wrapper width and
-        // .carousel-track gap in GalleryStyles.
-        builder.AddAttribute(53, "style", $"transform: translateX(-{_current * (imageWidth + gap)}px)");
+        // .carousel-track gap in GalleryStyles; on narrow screens --carousel-item-width gives the
+        // smaller item width, e.g. 2 × (140 + 10) = 300px.
+        builder.AddAttribute(53, "style", $"transform: translateX(calc(-{_current} * (var(--carousel-item-width, {imageWidth}px) + {gap}px)))");
 
         var position = 0;
         foreach (var item in images)
@@ -469,6 +470,10 @@ public class MobileImageGallerySection : ComponentBase
         }
 
     @media (max-width: 600px) {
+        .carousel-track {
+            --carousel-item-width: 140px;
+        }
+
         .carousel-item-wrapper {
             width: 140px;
         }
@@ -539,9 +544,9 @@ public class MobileImageGallerySection : ComponentBase
     // -----------------------------
     protected override void OnParametersSet()
     {
-        // Every parameter update from the parent returns the carousel to the first image, which
-        // also keeps _current within MaxIndex when the list shrinks.
-        _current = 0;
+        // A parameter update from the parent keeps the carousel where it is, moved back only as
+        // far as needed to keep _current within MaxIndex when the list shrinks.
+        _current = Math.Min(_current, MaxIndex);
     }
 
     private async Task OpenLightbox(int index)

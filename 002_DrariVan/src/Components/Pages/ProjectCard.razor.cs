@@ -423,12 +423,12 @@ namespace DrariVan.Components.Pages
         /// <summary>
         /// For two or more words, takes the first letter of the first and last word: "Anna Maria
         /// Papa" gives "AP". For one word, takes its first two characters, or the whole name when
-        /// shorter than two. That path uses the untrimmed name, so leading spaces can end up in the
-        /// initials. A null name throws.
+        /// shorter than two. Surrounding spaces are trimmed first. A null name throws.
         /// </summary>
         private string GetInitials(string userName)
         {
-            var parts = userName.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            userName = userName.Trim();
+            var parts = userName.Split(' ', StringSplitOptions.RemoveEmptyEntries);
             if (parts.Length < 2)
             {
                 if (userName.Length < 2)
@@ -465,8 +465,8 @@ namespace DrariVan.Components.Pages
 
         /// <summary>
         /// Buckets by elapsed time: under a minute, minutes, hours, then days up to 6; a week or
-        /// older shows the date dd/MM/yy converted back from UTC. A CreatedAt in the future gives a
-        /// negative difference and falls into the first bucket.
+        /// older shows the date dd/MM/yy as stored, in Greek time. A CreatedAt in the future gives
+        /// a negative difference and falls into the first bucket.
         /// </summary>
         private string GetRelativeTime(DateTime dt)
         {
@@ -476,7 +476,7 @@ namespace DrariVan.Components.Pages
             if (diff.TotalHours < 1) return $"πριν {(int)diff.TotalMinutes}λ";
             if (diff.TotalDays < 1) return $"πριν {(int)diff.TotalHours}ώ";
             if (diff.TotalDays < 7) return $"πριν {(int)diff.TotalDays}μ";
-            return dt.FromUtc().ToString("dd/MM/yy");
+            return dt.ToString("dd/MM/yy");
         }
 
         private bool _showCommentsPopup = false;

@@ -73,7 +73,8 @@ namespace DrariVan.Components.Pages
         }
         private string GetInitials(string userName)
         {
-            var parts = userName.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            userName = userName.Trim();
+            var parts = userName.Split(' ', StringSplitOptions.RemoveEmptyEntries);
             // Two or more words give the first letter of the first and last word, e.g. "Maria
             // Papa" gives "MP". A single word gives its first two letters.
             if (parts.Length >= 2) return $"{parts[0][0]}{parts[^1][0]}".ToUpper();
@@ -106,7 +107,7 @@ namespace DrariVan.Components.Pages
             if (diff.TotalHours < 1) return $"πριν {(int)diff.TotalMinutes}λ";
             if (diff.TotalDays < 1) return $"πριν {(int)diff.TotalHours}ώ";
             if (diff.TotalDays < 7) return $"πριν {(int)diff.TotalDays}μ";
-            return SyrizoCore.Helpers.GreekTime.FromUtc(dt).ToString("dd/MM/yy");
+            return dt.ToString("dd/MM/yy");
         }
         protected override async Task OnInitializedAsync()
         {
@@ -435,6 +436,7 @@ namespace DrariVan.Components.Pages
             _disposed = true;
             SignalRService.OnProjectUpdatedBy -= HandleProjectUpdated;
             UnsubscribeProjectEvents();
+            _objectReference?.Dispose();
         }
 
         private async Task ImportFloors(InputFileChangeEventArgs e)
@@ -458,7 +460,8 @@ namespace DrariVan.Components.Pages
                 {
                     // Reads at most 50 MB. OpenReadStream throws for larger files, and the catch
                     // below reports that to the user.
-                    await file.OpenReadStream(50 * 1024 * 1024).CopyToAsync(inMs);
+                    using var fileStream = file.OpenReadStream(50 * 1024 * 1024);
+                    await fileStream.CopyToAsync(inMs);
                     inMs.Position = 0;
                     var upload = new UploadExcelFloorsFileType();
                     upload.FileName = file.Name;
@@ -560,7 +563,7 @@ namespace DrariVan.Components.Pages
 
         }
 
-        private void NavigateCabine()
+        private async Task NavigateCabine()
         {
             try
             {
@@ -576,15 +579,15 @@ namespace DrariVan.Components.Pages
                     if (!string.IsNullOrEmpty(cabine.Address))
                     {
                         var url = $"https://www.google.com/maps/search/?api=1&query={Uri.EscapeDataString(cabine.Address)}";
-                        Microsoft.Maui.ApplicationModel.Launcher.OpenAsync(new Uri(url));
+                        await Microsoft.Maui.ApplicationModel.Launcher.OpenAsync(new Uri(url));
                         return;
                     }
 
-                    // Opens the map when at least one coordinate is present.
-                    if (!string.IsNullOrEmpty(cabine.Latitude) || !string.IsNullOrEmpty(cabine.Longitude))
+                    // Opens the map when both coordinates are present.
+                    if (!string.IsNullOrEmpty(cabine.Latitude) && !string.IsNullOrEmpty(cabine.Longitude))
                     {
                         var url = $"https://www.google.com/maps/place/{cabine.Latitude},{cabine.Longitude}";
-                        Microsoft.Maui.ApplicationModel.Launcher.OpenAsync(new Uri(url));
+                        await Microsoft.Maui.ApplicationModel.Launcher.OpenAsync(new Uri(url));
                         return;
                     }
 
@@ -594,7 +597,7 @@ namespace DrariVan.Components.Pages
 
                 {
                     var url = $"https://www.google.com/maps/search/?api=1&query={Uri.EscapeDataString(Project.CabinetAddress)}";
-                    Microsoft.Maui.ApplicationModel.Launcher.OpenAsync(new Uri(url));
+                    await Microsoft.Maui.ApplicationModel.Launcher.OpenAsync(new Uri(url));
                 }
             }
             catch (Exception ex)

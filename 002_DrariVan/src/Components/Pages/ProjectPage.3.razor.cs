@@ -122,7 +122,7 @@ namespace DrariVan.Components.Pages
                         return;
                     }
 
-                    await photo.OpenReadAsync();
+                    (await photo.OpenReadAsync()).Dispose();
                     byte[] data = await FileToByteArrayAsync(photo);
 
 
@@ -279,12 +279,19 @@ namespace DrariVan.Components.Pages
 
         async void DeleteImages(ProjectImageType type)
         {
-            // Uses the browser's confirm. On acceptance, every image of the given type is deleted.
-            if (await JSRuntime.InvokeAsync<bool>("confirm", new object[] { "Να διαγραφούν όλες οι φωτογραφίες;" }))
+            try
             {
-                await SyrizoApi.DeleteImagesByProjectImageType(Project.SR, (int)type);
-                await RefreshProjectAsync();
-                StateHasChanged();
+                // Uses the browser's confirm. On acceptance, every image of the given type is deleted.
+                if (await JSRuntime.InvokeAsync<bool>("confirm", new object[] { "Να διαγραφούν όλες οι φωτογραφίες;" }))
+                {
+                    await SyrizoApi.DeleteImagesByProjectImageType(Project.SR, (int)type);
+                    await RefreshProjectAsync();
+                    StateHasChanged();
+                }
+            }
+            catch (Exception e)
+            {
+                NotificationService.Notify(new NotificationMessage() { Detail = e.Message, Severity = NotificationSeverity.Error, Summary = "Σφάλμα", Duration = 3000 });
             }
         }
 
@@ -298,10 +305,10 @@ namespace DrariVan.Components.Pages
             try
             {
                 ProjectFloor pf = null;
-                var floor1 = Project.ProjectFloors.LastOrDefault();
-                // With no floors yet, the first added floor gets ID 3. Otherwise it is the last
-                // floor's ID plus one, so a last floor of 5 gives 6. If Floors has no such ID,
-                // Floor is null.
+                var floor1 = Project.ProjectFloors.LastOrDefault(f => f.Floor != null);
+                // With no floors yet, the first added floor gets ID 3. Otherwise it is the ID of
+                // the last floor that has one, plus one, so a last floor of 5 gives 6. If Floors
+                // has no such ID, Floor is null.
                 var floorNumber = 3;
                 if (floor1 != null)
                     floorNumber = floor1.Floor.ID + 1;
@@ -378,10 +385,17 @@ namespace DrariVan.Components.Pages
             // A null result means the dialog closed without a choice, and nothing is saved.
             if (result != null)
             {
-                var labels = (List<Label>)result;
-                await SyrizoApi.UpdateProjectLabels(labels, Project.ID);
-                await RefreshProjectAsync();
-                StateHasChanged();
+                try
+                {
+                    var labels = (List<Label>)result;
+                    await SyrizoApi.UpdateProjectLabels(labels, Project.ID);
+                    await RefreshProjectAsync();
+                    StateHasChanged();
+                }
+                catch (Exception e)
+                {
+                    NotificationService.Notify(new NotificationMessage() { Detail = e.Message, Severity = NotificationSeverity.Error, Summary = "Σφάλμα", Duration = 3000 });
+                }
             }
 
         }
@@ -467,6 +481,11 @@ namespace DrariVan.Components.Pages
 
 
 
+        /// <summary>
+        /// The reference JavaScript calls OnBackPressed through; released when the page is disposed.
+        /// </summary>
+        private DotNetObjectReference<ProjectPage>? _objectReference;
+
         protected override async Task OnAfterRenderAsync(bool firstRender)
         {
             // Registered on the first render only, so the back handler and auto-commit are set up
@@ -474,7 +493,7 @@ namespace DrariVan.Components.Pages
             if (firstRender)
             {
                 await JSRuntime.InvokeVoidAsync("registerBackHandler",
-                    DotNetObjectReference.Create(this));
+                    _objectReference = DotNetObjectReference.Create(this));
                 await JSRuntime.InvokeVoidAsync("registerAutoCommit");
             }
         }

@@ -114,7 +114,8 @@ namespace DrariVan.Components.Pages
         /// </summary>
         private string GetInitials(string userName)
         {
-            var parts = userName.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            userName = userName.Trim();
+            var parts = userName.Split(' ', StringSplitOptions.RemoveEmptyEntries);
             if (parts.Length >= 2)
                 return $"{parts[0][0]}{parts[^1][0]}".ToUpper();
             return userName.Length >= 2 ? userName[..2].ToUpper() : userName.ToUpper();
@@ -150,7 +151,7 @@ namespace DrariVan.Components.Pages
             if (diff.TotalHours < 1) return $"πριν {(int)diff.TotalMinutes}λ";
             if (diff.TotalDays < 1) return $"πριν {(int)diff.TotalHours}ώ";
             if (diff.TotalDays < 7) return $"πριν {(int)diff.TotalDays}μ";
-            return GreekTime.FromUtc(dt).ToString("dd/MM/yy");
+            return dt.ToString("dd/MM/yy");
         }
 
         /// <summary>
@@ -224,25 +225,7 @@ namespace DrariVan.Components.Pages
                 // connection, not from the renderer.
                 await InvokeAsync(async () =>
                 {
-                    // Detaches from the old project, its jobs and its floors before replacing it.
-                    // Otherwise the old objects keep their references to this page, and the new
-                    // ones would save nothing when edited.
-                    Project.PropertyChanged -= Project_PropertyChanged;
-                    foreach (var job in Project.ProjectJobs)
-                        job.PropertyChanged -= Job_PropertyChanged;
-                    foreach (var floor in Project.ProjectFloors)
-                        floor.ProjectFloorChanged -= Floor_PropertyChanged;
-
-                    Project = await SyrizoApi.GetProjectById(ProjectId);
-
-                    // Attaches to the newly loaded objects in the same order used during
-                    // initialisation.
-                    Project.PropertyChanged += Project_PropertyChanged;
-                    foreach (var job in Project.ProjectJobs)
-                        job.PropertyChanged += Job_PropertyChanged;
-                    foreach (var floor in Project.ProjectFloors)
-                        floor.ProjectFloorChanged += Floor_PropertyChanged;
-
+                    await RefreshProjectAsync();
                     StateHasChanged();
                 });
             }
@@ -255,12 +238,38 @@ namespace DrariVan.Components.Pages
         }
 
         /// <summary>
+        /// Every reload of the project goes through here, so edits of the new copy are saved too.
+        /// </summary>
+        private async Task RefreshProjectAsync()
+        {
+            // Detaches from the old project, its jobs and its floors before replacing it.
+            // Otherwise the old objects keep their references to this page, and the new
+            // ones would save nothing when edited.
+            Project.PropertyChanged -= Project_PropertyChanged;
+            foreach (var job in Project.ProjectJobs)
+                job.PropertyChanged -= Job_PropertyChanged;
+            foreach (var floor in Project.ProjectFloors)
+                floor.ProjectFloorChanged -= Floor_PropertyChanged;
+
+            Project = await SyrizoApi.GetProjectById(ProjectId);
+
+            // Attaches to the newly loaded objects in the same order used during
+            // initialisation.
+            Project.PropertyChanged += Project_PropertyChanged;
+            foreach (var job in Project.ProjectJobs)
+                job.PropertyChanged += Job_PropertyChanged;
+            foreach (var floor in Project.ProjectFloors)
+                floor.ProjectFloorChanged += Floor_PropertyChanged;
+        }
+
+        /// <summary>
         /// Removes the subscription to the service's event so that updates arriving after the page
         /// closes no longer reach this component.
         /// </summary>
         public void Dispose()
         {
             SignalRService.OnProjectUpdated -= HandleProjectUpdated;
+            _objectReference?.Dispose();
 
             // Project is still null if the page is disposed before OnInitializedAsync has finished
             // loading it.
@@ -289,8 +298,8 @@ namespace DrariVan.Components.Pages
                 {
                     // Files over 50 MB make the read throw. That error is caught below and shown
                     // to the user.
-                    await file.OpenReadStream(maxAllowedSize: (long)50 * 1024 * 1024)
-                          .CopyToAsync(inMs);
+                    using var fileStream = file.OpenReadStream(maxAllowedSize: (long)50 * 1024 * 1024);
+                    await fileStream.CopyToAsync(inMs);
                     inMs.Position = 0;
 
                     UploadExcelFloorsFileType uploadModel = new UploadExcelFloorsFileType();
@@ -300,7 +309,7 @@ namespace DrariVan.Components.Pages
 
                     if (await SyrizoApi.PostFloorsExcel(uploadModel))
                     {
-                        Project = await SyrizoApi.GetProjectById(ProjectId);
+                        await RefreshProjectAsync();
                     }
                 }
             }
@@ -351,11 +360,11 @@ namespace DrariVan.Components.Pages
         /// <summary>
         /// Any change to a project floor saves the whole project.
         /// </summary>
-        private void Floor_PropertyChanged(object sender, System.EventArgs e)
+        private async void Floor_PropertyChanged(object sender, System.EventArgs e)
         {
             try
             {
-                SyrizoApi.UpdateProject(Project);
+                await SyrizoApi.UpdateProject(Project);
             }
             catch (System.Exception ex)
             {
@@ -366,7 +375,7 @@ namespace DrariVan.Components.Pages
         /// <summary>
         /// Any change to the project saves the whole project.
         /// </summary>
-        private void Project_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        private async void Project_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             try
             {
@@ -384,7 +393,7 @@ namespace DrariVan.Components.Pages
                         ? (user?.Split('@').FirstOrDefault() ?? user)
                         : null;
                 }
-                SyrizoApi.UpdateProject(Project);
+                await SyrizoApi.UpdateProject(Project);
             }
             catch (System.Exception ex)
             {
@@ -435,10 +444,9 @@ namespace DrariVan.Components.Pages
 
         /// <summary>
         /// The project's own CabinetAddress takes precedence over its cabin. For the cabin, an
-        /// address is tried before coordinates, and coordinates are used when at least one of the
-        /// two is set.
+        /// address is tried before coordinates, and coordinates are used when both are set.
         /// </summary>
-        private void NavigateCabine()
+        private async Task NavigateCabine()
         {
             try
             {
@@ -454,12 +462,12 @@ namespace DrariVan.Components.Pages
 
                     if (!string.IsNullOrEmpty(cabin.Address))
                     {
-                        Microsoft.Maui.ApplicationModel.Launcher.OpenAsync(
+                        await Microsoft.Maui.ApplicationModel.Launcher.OpenAsync(
                             new Uri("https://www.google.com/maps/search/?api=1&query=" + Uri.EscapeDataString(cabin.Address)));
                     }
-                    else if (!string.IsNullOrEmpty(cabin.Latitude) || !string.IsNullOrEmpty(cabin.Longitude))
+                    else if (!string.IsNullOrEmpty(cabin.Latitude) && !string.IsNullOrEmpty(cabin.Longitude))
                     {
-                        Microsoft.Maui.ApplicationModel.Launcher.OpenAsync(
+                        await Microsoft.Maui.ApplicationModel.Launcher.OpenAsync(
                             new Uri("https://www.google.com/maps/place/" + cabin.Latitude + "," + cabin.Longitude));
                     }
                     else
@@ -470,7 +478,7 @@ namespace DrariVan.Components.Pages
                     return;
                 }
 
-                Microsoft.Maui.ApplicationModel.Launcher.OpenAsync(
+                await Microsoft.Maui.ApplicationModel.Launcher.OpenAsync(
                     new Uri("https://www.google.com/maps/search/?api=1&query=" + Uri.EscapeDataString(Project.CabinetAddress)));
             }
             catch (Exception ex)
@@ -610,11 +618,11 @@ namespace DrariVan.Components.Pages
         /// <summary>
         /// Any change to a job sends all of the project's jobs to the server.
         /// </summary>
-        private void Job_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        private async void Job_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             try
             {
-                SyrizoApi.UpdateJobs(Project);
+                await SyrizoApi.UpdateJobs(Project);
             }
             catch (System.Exception ex)
             {
@@ -655,7 +663,7 @@ namespace DrariVan.Components.Pages
                         return;
                     }
 
-                    await photo.OpenReadAsync();
+                    (await photo.OpenReadAsync()).Dispose();
                     var bytes = await FileToByteArrayAsync(photo);
                     var content = new ByteArrayContent(bytes);
                     content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("image/jpeg");
@@ -669,8 +677,7 @@ namespace DrariVan.Components.Pages
                     // appears in its list.
                     if (await SyrizoApi.PostImage(uploadModel))
                     {
-                        var updatedProject = await SyrizoApi.GetProjectById(ProjectId);
-                        Project = updatedProject;
+                        await RefreshProjectAsync();
                     }
                     DialogService.Close(null);
                 }
@@ -767,7 +774,7 @@ namespace DrariVan.Components.Pages
                             await SyrizoApi.DeleteImage(Project.SR, action.Image.ID);
                             // Reloads the project so that the deleted image disappears from the
                             // list.
-                            Project = await SyrizoApi.GetProjectById(ProjectId);
+                            await RefreshProjectAsync();
                             StateHasChanged();
                         }
                         break;

@@ -130,14 +130,21 @@ namespace DrariVan.Components.Pages
 
         async void DeleteImages(ProjectImageType type)
         {
-            // If the user cancels the confirmation, nothing is deleted.
-            bool delete = await JSRuntime.InvokeAsync<bool>(identifier: "confirm", "Να διαγραφούν όλες οι φωτογραφίες;");
-            if (delete)
+            try
             {
-                await SyrizoApi.DeleteImagesByProjectImageType(Project.SR, (int)type);
-                // The project is reloaded so the deleted images disappear from the page.
-                Project = await SyrizoApi.GetProjectById(ProjectId);
-                StateHasChanged();
+                // If the user cancels the confirmation, nothing is deleted.
+                bool delete = await JSRuntime.InvokeAsync<bool>(identifier: "confirm", "Να διαγραφούν όλες οι φωτογραφίες;");
+                if (delete)
+                {
+                    await SyrizoApi.DeleteImagesByProjectImageType(Project.SR, (int)type);
+                    // The project is reloaded so the deleted images disappear from the page.
+                    await RefreshProjectAsync();
+                    StateHasChanged();
+                }
+            }
+            catch (Exception ex)
+            {
+                NotificationService.Notify(NotificationSeverity.Error, "Σφάλμα", ex.Message, duration: 3000);
             }
         }
         #endregion
@@ -159,9 +166,10 @@ namespace DrariVan.Components.Pages
         {
             try
             {
-                // The new floor takes the ID after the last floor's ID. For example, if the last
-                // floor has ID 5, the new one gets 6. With no floors the ID is 3.
-                var lastFloor = Project.ProjectFloors.LastOrDefault();
+                // The new floor takes the ID after the last floor's ID, counting only floors that
+                // have one. For example, if the last floor has ID 5, the new one gets 6. With no
+                // floors the ID is 3.
+                var lastFloor = Project.ProjectFloors.LastOrDefault(f => f.Floor != null);
                 int floorNumber = 3;
                 if (lastFloor != null)
                     floorNumber = lastFloor.Floor.ID + 1;
@@ -188,11 +196,11 @@ namespace DrariVan.Components.Pages
                 });
             }
         }
-        void ProjectFloor_ProjectFloorChanged(object sender, EventArgs e)
+        async void ProjectFloor_ProjectFloorChanged(object sender, EventArgs e)
         {
             try
             {
-                SyrizoApi.UpdateProject(Project);
+                await SyrizoApi.UpdateProject(Project);
             }
             catch (Exception ex)
             {
@@ -251,11 +259,18 @@ namespace DrariVan.Components.Pages
             // other result is cast to List<Label>.
             if (id != null)
             {
-                List<Label> ids = (List<Label>)id;
-                await SyrizoApi.UpdateProjectLabels(ids, Project.ID);
-                // The project is reloaded so the labels shown come from the server.
-                Project = await SyrizoApi.GetProjectById(ProjectId);
-                StateHasChanged();
+                try
+                {
+                    List<Label> ids = (List<Label>)id;
+                    await SyrizoApi.UpdateProjectLabels(ids, Project.ID);
+                    // The project is reloaded so the labels shown come from the server.
+                    await RefreshProjectAsync();
+                    StateHasChanged();
+                }
+                catch (Exception ex)
+                {
+                    NotificationService.Notify(NotificationSeverity.Error, "Σφάλμα", ex.Message, duration: 3000);
+                }
             }
 
         }
@@ -359,8 +374,7 @@ namespace DrariVan.Components.Pages
                     }
                     // The project is reloaded so the page lists the images as the server stored
                     // them.
-                    var project = await SyrizoApi.GetProjectById(ProjectId);
-                    Project = project;
+                    await RefreshProjectAsync();
 
                     DialogService.Close();
                     await InvokeAsync(StateHasChanged);
@@ -390,11 +404,16 @@ namespace DrariVan.Components.Pages
             }
         }
 
+        /// <summary>
+        /// The reference JavaScript calls OnBackPressed through; released when the page is disposed.
+        /// </summary>
+        private DotNetObjectReference<ProjectPageV2>? _objectReference;
+
         protected override async Task OnAfterRenderAsync(bool firstRender)
         {
             // The back handler is registered only once, on the first render.
             if (firstRender)
-                await JSRuntime.InvokeVoidAsync("registerBackHandler", DotNetObjectReference.Create(this));
+                await JSRuntime.InvokeVoidAsync("registerBackHandler", _objectReference = DotNetObjectReference.Create(this));
         }
 
         [JSInvokable]

@@ -34,6 +34,7 @@ namespace DrariVan.Components.Pages
 
         [Inject] private DialogService DialogService { get; set; } = default!;
         [Inject] private AppUpdateService AppUpdateService { get; set; } = default!;
+        [Inject] private NotificationService NotificationService { get; set; } = default!;
 
         [Parameter] public bool IsMandatory { get; set; }
         [Parameter] public string? VersionName { get; set; }
@@ -150,11 +151,17 @@ namespace DrariVan.Components.Pages
                 InvokeAsync(StateHasChanged);
             });
 
-            // If this throws, _updating stays true, and both buttons remain disabled with the last
-            // progress text.
-            await AppUpdateService.DownloadAndInstallUpdateAsync(progress);
-            // Reached only when the service returns normally; the buttons become enabled again so
-            // the user can retry or, when optional, dismiss.
+            // A failed download or install is reported, and the dialog stays open.
+            try
+            {
+                await AppUpdateService.DownloadAndInstallUpdateAsync(progress);
+            }
+            catch (Exception ex)
+            {
+                NotificationService.Notify(NotificationSeverity.Error, "Σφάλμα", ex.Message, duration: 3000);
+            }
+            // Reached after a success or a failure; the buttons become enabled again so the user
+            // can retry or, when optional, dismiss.
             _updating = false;
             StateHasChanged();
         }
